@@ -1044,7 +1044,7 @@ namespace PaletoBankHeist
                                     cart2.Position = cart2Pos;
                                     cart2.FreezePosition = true;
 
-                                    startingphase = startingphasevalues[rd.Next(startingphasevalues.Count)];
+                                    startingphase = startingphasevaluesgold[rd.Next(startingphasevaluesgold.Count)];
                                     cart2phase = startingphase;
                                     scenegrabbing05 = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, cart2.Position.X, cart2.Position.Y, cart2.Position.Z, 0.0f, 0.0f, cart2.Rotation.Z, 2, false, true, 1.0f, 0.0f, 1.0f);
                                     Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, cart2, scenegrabbing05, "cart_cash_dissapear", LoadDict("anim@heists@ornate_bank@grab_cash"), 1000f, -4f, 1);
