@@ -1,3 +1,4 @@
+// Tests of PaletoBankHeist: one test a job, then the rules the jobs rest on, through Main as the host joins it.
 using System;
 using System.IO;
 using System.Linq;
