@@ -162,7 +162,7 @@ namespace PaletoBankHeist
                 }
 
 
-                if (Index1 > -1 || Index2 > -1 || RobberyIndex > -1)
+                if (Index1 > -1 || Index2 > -1 || RobberyIndex > 0)
                 {
 
                     if (!startcower)

@@ -194,6 +194,14 @@ namespace PaletoBankHeist.Tests
 
             Run("shoot");
             Assert.All(People(), ped => Assert.True(Stage.IsCowering(ped)));
+
+            // Firing in the frame that starts the heist, before anyone is spawned.
+            Program.Start(Keycard);
+            Run(Door);
+            Stage.Press(Control.Context);
+            Stage.Shoot();
+            Stage.RunFrame();
+            Assert.Equal(5, People().Length);
         }
 
         [Fact]
